@@ -27,7 +27,7 @@ namespace ARPresolver
             if (indexDevice < 0 || indexDevice >= devices.Count) {
                 throw new Exception("There is no network device for this acction");
             } 
-            ICaptureDevice device = devices[indexDevice];
+            ILiveDevice device = devices[indexDevice];
             device.Open();
             srcMac = device.MacAddress;
             LibPcapLiveDevice deviceLib = (LibPcapLiveDevice)device;
@@ -55,16 +55,15 @@ namespace ARPresolver
             timer.Start();
 
             while (true) {
-                RawCapture packet = device.GetNextPacket();
+                RawCapture packet = device.GetNextPacket(out PacketCapture e) == GetPacketStatus.PacketRead ? e.GetPacket() : null;
                 // The timeout is checked only after GetNextPacket returns, so the wait can run
                 // past two seconds by one read.
                 if (timer.ElapsedMilliseconds > 2000) throw new TimeoutException("Timeout exceeded");
                 if (packet == null) continue;
                 p = PacketDotNet.Packet.ParsePacket(packet.LinkLayerType, packet.Data);
-                Type arp = typeof(ARPPacket);
                 // Frames are matched by sender address only, so any ARP frame from the target,
                 // request or reply, ends the wait.
-                ARPPacket arpPacket = (ARPPacket)p.Extract(arp);
+                ArpPacket arpPacket = p.Extract<ArpPacket>();
                 arpSenderIp = arpPacket.SenderProtocolAddress;
                 if (arpSenderIp.ToString() == ipAddress.ToString()) { 
                     arpDstMac = arpPacket.SenderHardwareAddress;
@@ -78,12 +77,12 @@ namespace ARPresolver
             return arpDstMac;
         }
 
-        public static void SendArpRequest(ICaptureDevice device, IPAddress srcIp, IPAddress dstIp, PhysicalAddress srcMac, PhysicalAddress dstMac) {
+        public static void SendArpRequest(ILiveDevice device, IPAddress srcIp, IPAddress dstIp, PhysicalAddress srcMac, PhysicalAddress dstMac) {
             // The target hardware address is all zeros in a request because it is the unknown
             // being asked for.
             PhysicalAddress ncsThTgtHrdWr = PhysicalAddress.Parse("00-00-00-00-00-00");
-            ARPPacket arp = new ARPPacket(ARPOperation.Request, ncsThTgtHrdWr, dstIp, srcMac, srcIp);
-            EthernetPacket ether = new EthernetPacket(srcMac, dstMac, EthernetPacketType.Arp);
+            ArpPacket arp = new ArpPacket(ArpOperation.Request, ncsThTgtHrdWr, dstIp, srcMac, srcIp);
+            EthernetPacket ether = new EthernetPacket(srcMac, dstMac, EthernetType.Arp);
             ether.PayloadPacket = arp;
             device.SendPacket(ether);
         }

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 
 using System.Collections;
+using System.Linq;
 
 
 using SharpPcap.LibPcap;
@@ -9,7 +10,7 @@ using SharpPcap;
 
 
 namespace ARPresolver {
-    class Conn {
+    public class Conn {
 
         public static int GetBestInterfaceIndex(IPAddress dstIp) {
 
@@ -31,7 +32,7 @@ namespace ARPresolver {
             // Second pass falls back to the first interface with any gateway set.
             foreach (ICaptureDevice device in devices) {
                 LibPcapLiveDevice deviceLib = (LibPcapLiveDevice)device;
-                IPAddress gatewayIp = deviceLib.Interface.GatewayAddress;
+                IPAddress gatewayIp = deviceLib.Interface.GatewayAddresses.FirstOrDefault() ?? IPAddress.Any;
                 if (gatewayIp.ToString() != "0.0.0.0") {
                     return index;
                 }

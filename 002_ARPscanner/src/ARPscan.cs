@@ -17,7 +17,7 @@ namespace ARPscanner
     /// </summary>
     class ARPscan
     {
-        ICaptureDevice device;
+        ILiveDevice device;
         List<IPAddress> liveHosts;
 
         public IPAddress Network
@@ -40,7 +40,7 @@ namespace ARPscanner
 
         private PhysicalAddress broadcastMac = PhysicalAddress.Parse("FF-FF-FF-FF-FF-FF");
 
-        public ARPscan(ICaptureDevice device, IPAddress network, uint netMaskLenght, PhysicalAddress srcMac)
+        public ARPscan(ILiveDevice device, IPAddress network, uint netMaskLenght, PhysicalAddress srcMac)
         {
             this.device = device;
             this.Network = network;
@@ -106,13 +106,13 @@ namespace ARPscanner
         /// Runs on the capture thread. Any ARP frame sent to this MAC is counted, replies or not,
         /// and each sender IP is reported only once.
         /// </summary>
-        private void catchArpPacketsEventHandler(object sender, CaptureEventArgs e)
+        private void catchArpPacketsEventHandler(object sender, PacketCapture e)
         {
-            //parse a packet from e.Packet.Data array
-            Packet packet = Packet.ParsePacket(e.Packet.LinkLayerType, e.Packet.Data);
+            //parse a packet from e.GetPacket().Data array
+            Packet packet = e.GetPacket().GetPacket();
 
             //Extract encapsulated ARP packet
-            ARPPacket arpPacket =(ARPPacket) packet.Extract(typeof(ARPPacket));
+            ArpPacket arpPacket = packet.Extract<ArpPacket>();
 
             //Extract IP address from ARP packet.
             IPAddress senderAddr = arpPacket.SenderProtocolAddress;

@@ -6,6 +6,7 @@ using SharpPcap;
 using SharpPcap.LibPcap;
 using PacketDotNet;
 using NetworkHelper;
+using ARPresolver;
 
 namespace ARPscanner
 {
@@ -30,7 +31,7 @@ namespace ARPscanner
 
             //initialize SharpPcap device
             CaptureDeviceList devices = CaptureDeviceList.Instance;
-            ICaptureDevice device = devices[deviceIndex];
+            ILiveDevice device = devices[deviceIndex];
             // The device is opened here only to read its MAC address; ARPscan.startScan opens it
             // again before capturing.
             device.Open();

@@ -2,21 +2,21 @@ using System.Net;
 using System.Net.NetworkInformation;
 using SharpPcap;
 using PacketDotNet;
-using PacketDotNet.Util;
+using PacketDotNet.Utils;
 
 namespace ARPscanner
 {
     static class Sender
     {
-        public static void SendArpRequest(ICaptureDevice device, IPAddress srcIp, IPAddress dstIp, PhysicalAddress srcMac,  PhysicalAddress dstMac)
+        public static void SendArpRequest(ILiveDevice device, IPAddress srcIp, IPAddress dstIp, PhysicalAddress srcMac,  PhysicalAddress dstMac)
         {
             //Create target hardware address - all zeroes
             PhysicalAddress zeroMac = PhysicalAddress.Parse("00-00-00-00-00-00");
             //Create ARP request
-            ARPPacket arpRequest = new ARPPacket(ARPOperation.Request, zeroMac, dstIp, srcMac, srcIp);
+            ArpPacket arpRequest = new ArpPacket(ArpOperation.Request, zeroMac, dstIp, srcMac, srcIp);
 
             //Create Ethernet frame to destination address
-            EthernetPacket ethPacket = new EthernetPacket(srcMac, dstMac, EthernetPacketType.Arp);
+            EthernetPacket ethPacket = new EthernetPacket(srcMac, dstMac, EthernetType.Arp);
             // The ARP packet becomes the Ethernet payload, so a single send puts the whole frame
             // on the wire.
             ethPacket.PayloadPacket = arpRequest;
