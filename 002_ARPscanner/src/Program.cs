@@ -23,6 +23,7 @@ namespace ARPscanner
 
             Console.WriteLine("Loading SharpCap library ...");
             parseArguments(args);
+            printInterfaces();
 
             // The scan uses whichever interface would route to the target network, so this index
             // picks the capture device; it assumes the list order matches that index.
