@@ -38,6 +38,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ScanOutsideTheLocalSubnetsGoesThroughTheGatewaysDevice()
+        {
+            TestLan.Check();
+            Assert.Contains("Scan done:  0 hosts UP", RunScanner("10.99.0.0/30"));
+        }
+
+        [Fact]
         public void HelpShowsTheUsage()
         {
             Assert.Contains("Usage: ARPscanner networkAddres/netmaskLength", RunScanner("/h"));

@@ -47,7 +47,7 @@ namespace ARPresolver {
             IPAddress srcIpAddress = null;
             IPAddress maskIpAdress = null;
 
-            if (deviceLib.Addresses[1].Addr.ipAddress != null && deviceLib.Addresses[1].Netmask.ipAddress != null) {
+            if (deviceLib.Addresses.Count > 1 && deviceLib.Addresses[1].Addr.ipAddress != null && deviceLib.Addresses[1].Netmask.ipAddress != null) {
                 srcIpAddress = deviceLib.Addresses[1].Addr.ipAddress;
                 maskIpAdress = deviceLib.Addresses[1].Netmask.ipAddress;
             }
