@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using ARPresolver;
 using SharpPcap;
+using SharpPcap.LibPcap;
 using Xunit;
 
 namespace Tests
@@ -17,6 +18,7 @@ namespace Tests
             Assert.Equal(PhysicalAddress.Parse("02-00-00-77-00-02"), resolver.GetMacAddress(IPAddress.Parse("10.77.0.2")));
             Assert.Equal(PhysicalAddress.Parse("02-00-00-77-00-03"), resolver.GetMacAddress(IPAddress.Parse("10.77.0.3")));
             Assert.Throws<TimeoutException>(() => resolver.GetMacAddress(IPAddress.Parse("10.77.0.9")));
+            Assert.False(((LibPcapLiveDevice)CaptureDeviceList.Instance[Conn.GetBestInterfaceIndex(IPAddress.Parse("10.77.0.9"))]).Opened);
         }
 
         [Theory]

@@ -58,7 +58,7 @@ namespace ARPresolver
                 RawCapture packet = device.GetNextPacket(out PacketCapture e) == GetPacketStatus.PacketRead ? e.GetPacket() : null;
                 // The timeout is checked only after GetNextPacket returns, so the wait can run
                 // past two seconds by one read.
-                if (timer.ElapsedMilliseconds > 2000) throw new TimeoutException("Timeout exceeded");
+                if (timer.ElapsedMilliseconds > 2000) { device.Close(); throw new TimeoutException("Timeout exceeded"); }
                 if (packet == null) continue;
                 p = PacketDotNet.Packet.ParsePacket(packet.LinkLayerType, packet.Data);
                 // Frames are matched by sender address only, so any ARP frame from the target,

@@ -28,6 +28,11 @@ namespace ARPscanner
             // The scan uses whichever interface would route to the target network, so this index
             // picks the capture device; it assumes the list order matches that index.
             deviceIndex = Conn.GetBestInterfaceIndex(networkIP);
+            if (deviceIndex < 0)
+            {
+                Console.WriteLine("There is no network device for network {0}", networkIP.ToString());
+                Environment.Exit(1);
+            }
             PhysicalAddress myMac;
 
             //initialize SharpPcap device
