@@ -80,8 +80,8 @@ namespace ARPresolver
         public static void SendArpRequest(ILiveDevice device, IPAddress srcIp, IPAddress dstIp, PhysicalAddress srcMac, PhysicalAddress dstMac) {
             // The target hardware address is all zeros in a request because it is the unknown
             // being asked for.
-            PhysicalAddress ncsThTgtHrdWr = PhysicalAddress.Parse("00-00-00-00-00-00");
-            ArpPacket arp = new ArpPacket(ArpOperation.Request, ncsThTgtHrdWr, dstIp, srcMac, srcIp);
+            PhysicalAddress zeroMac = PhysicalAddress.Parse("00-00-00-00-00-00");
+            ArpPacket arp = new ArpPacket(ArpOperation.Request, zeroMac, dstIp, srcMac, srcIp);
             EthernetPacket ether = new EthernetPacket(srcMac, dstMac, EthernetType.Arp);
             ether.PayloadPacket = arp;
             device.SendPacket(ether);
