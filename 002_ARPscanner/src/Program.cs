@@ -21,7 +21,7 @@ namespace ARPscanner
             Console.WriteLine("ARP Scanner ver. 0.2 \nCreated by Garsavo Telberio aka Obmefen http://obmefen.example");
             Console.WriteLine();
 
-            Console.WriteLine("Loading SharpCap library ...");
+            Console.WriteLine("Loading SharpPcap library ...");
             parseArguments(args);
             printInterfaces();
 
