@@ -89,10 +89,10 @@ namespace ARPscanner
             }
 
             //split argument string into two strings.
-            string[] temp = argumentString.Split('/');
+            string[] parts = argumentString.Split('/');
 
             //Check if array has 2 elements
-            if (temp.Length != 2)
+            if (parts.Length != 2)
             {
                 Console.WriteLine("Bad parameters!");
                 Console.WriteLine("-------------------------------");
@@ -100,17 +100,12 @@ namespace ARPscanner
                 Environment.Exit(0);
             }
 
-
-            string tmpIP, tmpMask;
-            tmpIP = temp[0];
-            tmpMask = temp[1];
-
             try
             {
-                networkIP = IPAddress.Parse(tmpIP);
+                networkIP = IPAddress.Parse(parts[0]);
                 // The prefix length is only checked as an unsigned integer here, so values above
                 // 32 are not rejected at this point.
-                netMaskLenght = uint.Parse(tmpMask);
+                netMaskLenght = uint.Parse(parts[1]);
             }
             catch (Exception e)
             {
